@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace ChartboostSDK
+{
+    /// <summary>
+    /// Values start at 1, so casts from int must not assume 0 is a member.
+    /// </summary>
+    public enum CBLevelType
+	{
+		HIGHEST_LEVEL_REACHED = 1,
+		CURRENT_AREA = 2,
+		CHARACTER_LEVEL = 3,
+		OTHER_SEQUENTIAL = 4,
+		OTHER_NONSEQUENTIAL = 5
+	}
+
+    public enum CBClickError
+    {
+        UriInvalid, UriUnrecognized, AgeGateFailure, Internal
+    }
+}
