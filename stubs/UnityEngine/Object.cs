@@ -64,7 +64,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> scene = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
         public string tag = "Untagged";
-        public bool activeSelf = true;
+        public bool activeSelf { get; private set; } = true;
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
 
