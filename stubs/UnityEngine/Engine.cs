@@ -131,7 +131,6 @@ namespace UnityEngine
 
     public enum SendMessageOptions
     {
-        RequireReceiver,
         DontRequireReceiver
     }
 

@@ -96,8 +96,6 @@ namespace UnityEngine
 
     public enum ScaleMode
     {
-        StretchToFill,
-        ScaleAndCrop,
         ScaleToFit
     }
 

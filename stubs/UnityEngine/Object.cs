@@ -172,11 +172,6 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(System.Type type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
         internal Component Clone()
         {
             return (Component)MemberwiseClone();
