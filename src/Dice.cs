@@ -127,7 +127,7 @@ public class Dice : MonoBehaviour
             else
             if (tr.localEulerAngles.x >= 82 && tr.localEulerAngles.x <= 98)
             {
-                if ((tr.localEulerAngles.z >= -8 && tr.localEulerAngles.z <= 2) ||
+                if ((tr.localEulerAngles.z >= -8 && tr.localEulerAngles.z <= 8) ||
                     (tr.localEulerAngles.z >= 352))
                 {
                     value = 3;
@@ -135,7 +135,7 @@ public class Dice : MonoBehaviour
                 }
             }
             else
-            if (tr.localEulerAngles.x >= 262 && tr.localEulerAngles.x <= 288)
+            if (tr.localEulerAngles.x >= 262 && tr.localEulerAngles.x <= 278)
             {
                 if ((tr.localEulerAngles.z >= -8 && tr.localEulerAngles.z <= 8) ||
                     (tr.localEulerAngles.z >= 352))

@@ -35,10 +35,15 @@ public class IxdanoUtility
 	}
 	
 	/// <summary>
-	/// The shadow is drawn first, offset down and right, so the normal text lands on top.
+	/// The shadow is drawn first, offset down and right, so the normal text lands on top. Without a
+	/// shadow style, the normal style is drawn in black.
 	/// </summary>
 	public static void GUILabelShadow( Rect r, string s, GUIStyle normalStyle, GUIStyle shadowStyle=null, int offset=2 )
 	{
+		if ( shadowStyle == null ) {
+			shadowStyle = new GUIStyle(normalStyle);
+			shadowStyle.normal.textColor = Color.black;
+		}
         GUI.Label(new Rect(r.x + offset, r.y+offset, r.width, r.height), s, shadowStyle);
         GUI.Label(r, s, normalStyle);
 	}

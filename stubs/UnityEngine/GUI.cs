@@ -41,9 +41,12 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary>
+        /// The text is drawn through the style, so a null style is an error, as in the engine.
+        /// </summary>
         public static void Label(Rect position, string text, GUIStyle style)
         {
-            Draw("Label", text, style, position);
+            Draw("Label", text, style ?? throw new System.ArgumentNullException(nameof(style)), position);
         }
 
         public static void Box(Rect position, string text, GUIStyle style)

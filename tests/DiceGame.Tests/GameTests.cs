@@ -272,4 +272,12 @@ public class GameTests : IDisposable
         Assert.Equal(close, Gui.closeSize, 2);
         Assert.Equal(title, GameObject.Find("DiceDomeGUIText") != null);
     }
+
+    [Fact]
+    public void ShadowLabelWithoutAShadowStyleDrawsTheShadowFirst()
+    {
+        IxdanoUtility.GUILabelShadow(new Rect(10, 10, 50, 20), "6", new GUIStyle { name = "plain" });
+        Assert.Equal(new[] { "Label '6' plain (12, 12, 50, 20)", "Label '6' plain (10, 10, 50, 20)" },
+            Player.Drawn.TakeLast(2).Select(d => d.ToString()));
+    }
 }
