@@ -9,8 +9,7 @@ public class GUIControl : MonoBehaviour {
 
     /// <summary>
     /// Indices into Rects. rCount must stay one above the highest index. Some of these values are
-    /// also reused as window IDs, as the dice limit (rDiceColorDlg = 12) and as a pixel row
-    /// (rColorBox = 10).
+    /// also reused as window IDs.
     /// </summary>
     private const int rScreenSize = 0;
     
@@ -207,7 +206,7 @@ public class GUIControl : MonoBehaviour {
             closeSize = 44.0f;
         }
         // Holds up to 12 die values, the same cap the "+" button puts on the dice count.
-        diceValues = new int[rDiceColorDlg];
+        diceValues = new int[Dices.MAXNUMBEROFDICES];
         showDiceInfoBtn = false;
         diceTexture = new Texture2D(1, 1);
         bgTexture = new Texture2D(1, 1);
@@ -497,7 +496,7 @@ public class GUIControl : MonoBehaviour {
         // The slider range covers colorPicker's pixel columns. The colour is sampled from row 10
         // on every repaint.
         hSliderValue = GUI.HorizontalSlider(Rects[rSlider], hSliderValue, 0, (float)colorPicker.width, skin.horizontalSlider, skin.horizontalSliderThumb);
-        lastSetColor = colorPicker.GetPixel((int)hSliderValue, rColorBox);
+        lastSetColor = colorPicker.GetPixel((int)hSliderValue, 10);
 
         // The ramp is rebuilt only when the hue moves. It runs from colour-1 to colour+1 in steps
         // of 2/width, matching the -1..1 range of the slider below.
@@ -645,7 +644,7 @@ public class GUIControl : MonoBehaviour {
         GUI.Label(new Rect(Rects[rDiceCountTxt].x + 2, Rects[rDiceCountTxt].y + 2, Rects[rDiceCountTxt].width, Rects[rDiceCountTxt].height), dcount.ToString(), shadowLabel);
         GUI.Label(Rects[rDiceCountTxt], dcount.ToString(), skin.label);
 
-        if (GUI.Button(Rects[rPlusBtn], "+", skin.button) && dcount < rDiceColorDlg)
+        if (GUI.Button(Rects[rPlusBtn], "+", skin.button) && dcount < Dices.MAXNUMBEROFDICES)
         {
             dcount++;
         }
@@ -914,7 +913,7 @@ public class GUIControl : MonoBehaviour {
 
         float GUICurrentX = skin.window.padding.left;
 
-        for (int i = 0; i < rDiceColorDlg; i++)
+        for (int i = 0; i < Dices.MAXNUMBEROFDICES; i++)
         {
             // Only faces 1..6 are drawn. Numbers[0] holds face 1.
             if (diceValues[i] > 0 && diceValues[i] <= 6)
@@ -969,7 +968,7 @@ public class GUIControl : MonoBehaviour {
 
         diceTotalSum = 0;
         
-        for (int i = 0; i < rDiceColorDlg; i++)
+        for (int i = 0; i < Dices.MAXNUMBEROFDICES; i++)
         {
             diceValues[i] = values[i];
             // The total counts only values from 1 to 6.
