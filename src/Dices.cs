@@ -98,7 +98,7 @@ public class Dices : MonoBehaviour
 			// Counted before Instantiate, so a failed spawn still counts and will not loop on
 			// respawning.
 			initializedCount++;
-			GameObject die = (GameObject) Instantiate(dicePrefab, new Vector3(x,y,z), rotation) as GameObject;
+			GameObject die = Instantiate(dicePrefab, new Vector3(x,y,z), rotation) as GameObject;
 
 			if (die) {
 				Transform diceCube = die.transform.Find("Dice002");

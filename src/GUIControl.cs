@@ -221,11 +221,10 @@ public class GUIControl : MonoBehaviour {
         
         // Font sizes use integer division of the height. At 960 high with fontRatio 12: window 80,
         // button 53, label 60.
-        float fontRatioFloat = (float)Screen.height;
-        skin.window.fontSize = (int)fontRatioFloat / fontRatio;
-        skin.button.fontSize = (int)fontRatioFloat / (fontRatio + 6);
-        skin.label.fontSize = (int)fontRatioFloat / (fontRatio + 4);
-        skin.GetStyle("DialogHeader").fontSize = (int)fontRatioFloat / fontRatio;
+        skin.window.fontSize = Screen.height / fontRatio;
+        skin.button.fontSize = Screen.height / (fontRatio + 6);
+        skin.label.fontSize = Screen.height / (fontRatio + 4);
+        skin.GetStyle("DialogHeader").fontSize = Screen.height / fontRatio;
         
         // The shadow styles are copied after the font sizes are set, so shadow text matches the
         // main text size.
@@ -241,8 +240,8 @@ public class GUIControl : MonoBehaviour {
         Rects = new Rect[rCount];
 		Rects[rScreenSize].Set(	0, 
 								0, 
-								(float)Screen.width, 
-								(float)Screen.height);
+								Screen.width, 
+								Screen.height);
 
         GUIStyle win = skin.window;
         // The dialog covers the full width and the height above the ad strip.
@@ -480,8 +479,7 @@ public class GUIControl : MonoBehaviour {
             GUI.Label(Rects[rDialogHeader], "Background color", style);
             // This title's height is measured with wrapping, since the header rect was sized for
             // "Settings".
-            float yy = style.CalcHeight(new GUIContent("Background color"), Rects[rDialogHeader].width);
-            GUIPrevY += yy + style.margin.bottom;
+            GUIPrevY += style.CalcHeight(new GUIContent("Background color"), Rects[rDialogHeader].width) + style.margin.bottom;
         }
 
         Rects[rLabel].y = GUIPrevY;
@@ -495,7 +493,7 @@ public class GUIControl : MonoBehaviour {
 
         // The slider range covers colorPicker's pixel columns. The colour is sampled from row 10
         // on every repaint.
-        hSliderValue = GUI.HorizontalSlider(Rects[rSlider], hSliderValue, 0, (float)colorPicker.width, skin.horizontalSlider, skin.horizontalSliderThumb);
+        hSliderValue = GUI.HorizontalSlider(Rects[rSlider], hSliderValue, 0, colorPicker.width, skin.horizontalSlider, skin.horizontalSliderThumb);
         lastSetColor = colorPicker.GetPixel((int)hSliderValue, 10);
 
         // The ramp is rebuilt only when the hue moves. It runs from colour-1 to colour+1 in steps
@@ -503,7 +501,7 @@ public class GUIControl : MonoBehaviour {
         if (tempSliderValue != hSliderValue)
         {
             float b = -1.0f;
-            float d = (float)2.0 / (float)saturationTexture.width;
+            float d = 2.0f / saturationTexture.width;
 
             for (int x = 0; x < saturationTexture.width; x++)
             {
@@ -906,10 +904,9 @@ public class GUIControl : MonoBehaviour {
         GUI.Label(Rects[rDialogHeader], "Dices", style);
         GUIPrevY += Rects[rDialogHeader].height + style.margin.bottom;
 
-        float yy = (Rects[rSettingsDlg].height - GUIPrevY);
         // Each tile is one fifth of the height left below the header. For example, 500 px left
         // gives 100 px tiles.
-        float side = yy / 5.0f;
+        float side = (Rects[rSettingsDlg].height - GUIPrevY) / 5.0f;
 
         float GUICurrentX = skin.window.padding.left;
 
